@@ -47,5 +47,15 @@ namespace Tests{
             foreach(var convert in Converts)
                 Assert.Null(convert(5, Km, Kg, "units"));
         }
+
+        [Fact]
+        public void KeepsTheFirstPathThatConvertsAndSkipsUnhandledEdges(){
+            foreach(var convert in Converts){
+                // 1 = 10 of 130000003 = 20 of 130000002; the later path through 130000004 starts with value_b 2
+                Assert.Equal(100d, convert(5, 130000001, 130000002, "chains"));
+                // the only path ends with value_b 3, so the value in 130000007 is no answer
+                Assert.Null(convert(5, 130000005, 130000006, "chains"));
+            }
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace UMKBUtils{
                 Encryptor = null;
             }else{
                 Encryptor = Aes.Create();
-                Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(key, new byte[]{0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d});
+                using Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(key, new byte[]{0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d});
                 Encryptor.Key = pdb.GetBytes(32);
                 Encryptor.IV = pdb.GetBytes(16);
             }

@@ -40,6 +40,8 @@ namespace UMKBUtils
 
             var b = new UMKBRequests.WebUtils().Post("https://cs.semantic-service.example/api/umkb/getsemantic", JsonConvert.SerializeObject(query), "application/json");
             SemanticResult sr = JsonConvert.DeserializeObject<SemanticResult>(b.Answer); ;
+            if (sr == null || sr.graph == null)
+                return null;
 
             double? result = null;
             HashSet<int> firstset = new HashSet<int>();
@@ -128,13 +130,15 @@ namespace UMKBUtils
 
                             // The second leg converts from the intermediate unit into the target.
                             // An edge starting at the target is read backwards, so route 1 divides
-                            // here.
+                            // here. A leg it cannot apply leaves no result.
                             if (tofrom2)
                             {
                                 if (sr.graph[j].route == 1 && sr.graph[j].value_b == 1)
                                     result = result / sr.graph[j].value_c;
                                 else if (sr.graph[j].route == 2 && sr.graph[j].value_b == 1)
                                     result = result * sr.graph[j].value_c;
+                                else
+                                    result = null;
                             }
                             else
                             {
@@ -142,11 +146,16 @@ namespace UMKBUtils
                                     result = result * sr.graph[j].value_c;
                                 else if (sr.graph[j].route == 2 && sr.graph[j].value_b == 1)
                                     result = result / sr.graph[j].value_c;
+                                else
+                                    result = null;
                             }
 
                             break;
                         }
                     }
+                    // The first path that converts is kept.
+                    if (result.HasValue)
+                        break;
                 }
             }
             // Null when the graph holds no usable direct or one-step path.

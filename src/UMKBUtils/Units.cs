@@ -36,6 +36,9 @@ namespace UMKBUtils{
                                     120*10_000
                             );
             var semanticResult = JsonConvert.DeserializeObject<SemanticResult>(response.Answer);
+            if(semanticResult == null || semanticResult.graph == null){
+                return null;
+            }
             double? result = null;
             HashSet<int> indexesA = new HashSet<int>();
             HashSet<int> indexesB = new HashSet<int>();
@@ -142,8 +145,12 @@ namespace UMKBUtils{
                                     }
                                 }
                             }
+                            result = null;
                             break;
                         }
+                    }
+                    if(result != null){
+                        break;
                     }
                 }
             }

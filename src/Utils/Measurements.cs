@@ -28,6 +28,8 @@ namespace Utils
             var request = new { key = keyGraph, wrath_claims = new List<ushort>() { wrath_claims }, classes = classes, output = 1, depth = 1, libids = new List<string>() { libidFrom.ToString(), libidTo.ToString() }, administration = true };
             var result = new UMKBRequests.WebUtils().Post("https://semantics.example/api/umkb/getsemantic", Newtonsoft.Json.JsonConvert.SerializeObject(request), "application/json");
             var semanticResult = Newtonsoft.Json.JsonConvert.DeserializeObject<SemanticResult>(result.Answer);
+            if (semanticResult == null || semanticResult.graph == null)
+                return null;
             double? conversion = null;
             HashSet<int> indexesla = new HashSet<int>();
             HashSet<int> indexesab = new HashSet<int>();
@@ -97,6 +99,8 @@ namespace Utils
                                     conversion = conversion / semanticResult.graph[indexab].value_c;
                                 else if (semanticResult.graph[indexab].route == 2 && semanticResult.graph[indexab].value_b == 1) //Деление
                                     conversion = conversion * semanticResult.graph[indexab].value_c;
+                                else
+                                    conversion = null;
                             }
                             else
                             {
@@ -104,10 +108,14 @@ namespace Utils
                                     conversion = conversion * semanticResult.graph[indexab].value_c;
                                 else if (semanticResult.graph[indexab].route == 2 && semanticResult.graph[indexab].value_b == 1) //Деление
                                     conversion = conversion / semanticResult.graph[indexab].value_c;
+                                else
+                                    conversion = null;
                             }
                             break;
                         }
                     }
+                    if (conversion != null)
+                        break;
                 }
             }
             return conversion;
