@@ -5,8 +5,8 @@ using UMKBRequests;
 namespace UMKBUtils{
     public class Units{
         class SemanticResult{
-            public List<Belon> graph;
-            public class Belon{
+            public List<Edge> graph;
+            public class Edge{
                 public uint id;
                 public uint ida;
                 public uint idb;

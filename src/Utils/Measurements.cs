@@ -7,8 +7,8 @@ namespace Utils
     {
         private class SemanticResult
         {
-            public List<Belon> graph;
-            public class Belon
+            public List<Edge> graph;
+            public class Edge
             {
                 public uint id;
                 public uint ida;
