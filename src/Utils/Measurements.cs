@@ -21,18 +21,18 @@ namespace Utils
 
         public static double? Convert(double value, uint libidFrom, uint libidTo, string keyGraph)
         {
-            ushort wrath_claims = 1901;
+            ushort infoSource = 1901;
             List<ushort> classes = new List<ushort>();
             ushort libidfromclass = (ushort)(libidFrom * 0.0000001d);
             classes.Add(libidfromclass);
-            var request = new { key = keyGraph, wrath_claims = new List<ushort>() { wrath_claims }, classes = classes, output = 1, depth = 1, libids = new List<string>() { libidFrom.ToString(), libidTo.ToString() }, administration = true };
+            var request = new { key = keyGraph, wrath_claims = new List<ushort>() { infoSource }, classes = classes, output = 1, depth = 1, libids = new List<string>() { libidFrom.ToString(), libidTo.ToString() }, administration = true };
             var result = new UMKBRequests.WebUtils().Post("https://semantics.example/api/umkb/getsemantic", Newtonsoft.Json.JsonConvert.SerializeObject(request), "application/json");
             var semanticResult = Newtonsoft.Json.JsonConvert.DeserializeObject<SemanticResult>(result.Answer);
             if (semanticResult == null || semanticResult.graph == null)
                 return null;
             double? conversion = null;
-            HashSet<int> indexesla = new HashSet<int>();
-            HashSet<int> indexesab = new HashSet<int>();
+            HashSet<int> indexesFrom = new HashSet<int>();
+            HashSet<int> indexesTo = new HashSet<int>();
             
             for (int i = 0; i < semanticResult.graph.Count; i++)
             {
@@ -40,7 +40,7 @@ namespace Utils
                     continue;
                 if (semanticResult.graph[i].ida == libidFrom)
                 {
-                    indexesla.Add(i);
+                    indexesFrom.Add(i);
                     if (semanticResult.graph[i].idb == libidTo)
                     {
                         if (semanticResult.graph[i].route == 1 && semanticResult.graph[i].value_b == 1) //Умножение
@@ -52,7 +52,7 @@ namespace Utils
                 }
                 if (semanticResult.graph[i].idb == libidFrom)
                 {
-                    indexesla.Add(i);
+                    indexesFrom.Add(i);
                     if (semanticResult.graph[i].ida == libidTo)
                     {
                         if (semanticResult.graph[i].route == 1 && semanticResult.graph[i].value_b == 1) //Умножение
@@ -64,50 +64,50 @@ namespace Utils
                 }
                 if (semanticResult.graph[i].ida == libidTo || semanticResult.graph[i].idb == libidTo)
                 {
-                    indexesab.Add(i);
+                    indexesTo.Add(i);
                 }
             }
             if (conversion == null)
             {
-                foreach (var indexla in indexesla)
+                foreach (var indexFrom in indexesFrom)
                 {
-                    bool flagmul = semanticResult.graph[indexla].ida == libidFrom;
-                    uint sharedlameanx = flagmul ? semanticResult.graph[indexla].idb : semanticResult.graph[indexla].ida;
-                    foreach (var indexab in indexesab)
+                    bool flagmul = semanticResult.graph[indexFrom].ida == libidFrom;
+                    uint sharedFrom = flagmul ? semanticResult.graph[indexFrom].idb : semanticResult.graph[indexFrom].ida;
+                    foreach (var indexTo in indexesTo)
                     {
-                        bool flagdev = semanticResult.graph[indexab].ida == libidTo;
-                        uint sharedbmeanx = flagdev ? semanticResult.graph[indexab].idb : semanticResult.graph[indexab].ida;
-                        if (sharedlameanx == sharedbmeanx)
+                        bool flagdev = semanticResult.graph[indexTo].ida == libidTo;
+                        uint sharedTo = flagdev ? semanticResult.graph[indexTo].idb : semanticResult.graph[indexTo].ida;
+                        if (sharedFrom == sharedTo)
                         {
                             if (flagmul)
                             {
-                                if (semanticResult.graph[indexla].route == 1 && semanticResult.graph[indexla].value_b == 1) //Умножение
-                                    conversion = value * semanticResult.graph[indexla].value_c;
-                                else if (semanticResult.graph[indexla].route == 2 && semanticResult.graph[indexla].value_b == 1) //Деление
-                                    conversion = value / semanticResult.graph[indexla].value_c.Value;
+                                if (semanticResult.graph[indexFrom].route == 1 && semanticResult.graph[indexFrom].value_b == 1) //Умножение
+                                    conversion = value * semanticResult.graph[indexFrom].value_c;
+                                else if (semanticResult.graph[indexFrom].route == 2 && semanticResult.graph[indexFrom].value_b == 1) //Деление
+                                    conversion = value / semanticResult.graph[indexFrom].value_c.Value;
                             }
                             else
                             {
-                                if (semanticResult.graph[indexla].route == 1 && semanticResult.graph[indexla].value_b == 1) //Умножение
-                                    conversion = value / semanticResult.graph[indexla].value_c;
-                                else if (semanticResult.graph[indexla].route == 2 && semanticResult.graph[indexla].value_b == 1) //Деление
-                                    conversion = value * semanticResult.graph[indexla].value_c;
+                                if (semanticResult.graph[indexFrom].route == 1 && semanticResult.graph[indexFrom].value_b == 1) //Умножение
+                                    conversion = value / semanticResult.graph[indexFrom].value_c;
+                                else if (semanticResult.graph[indexFrom].route == 2 && semanticResult.graph[indexFrom].value_b == 1) //Деление
+                                    conversion = value * semanticResult.graph[indexFrom].value_c;
                             }
                             if (flagdev)
                             {
-                                if (semanticResult.graph[indexab].route == 1 && semanticResult.graph[indexab].value_b == 1) //Умножение
-                                    conversion = conversion / semanticResult.graph[indexab].value_c;
-                                else if (semanticResult.graph[indexab].route == 2 && semanticResult.graph[indexab].value_b == 1) //Деление
-                                    conversion = conversion * semanticResult.graph[indexab].value_c;
+                                if (semanticResult.graph[indexTo].route == 1 && semanticResult.graph[indexTo].value_b == 1) //Умножение
+                                    conversion = conversion / semanticResult.graph[indexTo].value_c;
+                                else if (semanticResult.graph[indexTo].route == 2 && semanticResult.graph[indexTo].value_b == 1) //Деление
+                                    conversion = conversion * semanticResult.graph[indexTo].value_c;
                                 else
                                     conversion = null;
                             }
                             else
                             {
-                                if (semanticResult.graph[indexab].route == 1 && semanticResult.graph[indexab].value_b == 1) //Умножение
-                                    conversion = conversion * semanticResult.graph[indexab].value_c;
-                                else if (semanticResult.graph[indexab].route == 2 && semanticResult.graph[indexab].value_b == 1) //Деление
-                                    conversion = conversion / semanticResult.graph[indexab].value_c;
+                                if (semanticResult.graph[indexTo].route == 1 && semanticResult.graph[indexTo].value_b == 1) //Умножение
+                                    conversion = conversion * semanticResult.graph[indexTo].value_c;
+                                else if (semanticResult.graph[indexTo].route == 2 && semanticResult.graph[indexTo].value_b == 1) //Деление
+                                    conversion = conversion / semanticResult.graph[indexTo].value_c;
                                 else
                                     conversion = null;
                             }
