@@ -24,8 +24,8 @@ namespace UMKBUtils
             List<ushort> concids = new List<ushort>();
             // Drops the last seven decimal digits of the source id to get the concept id for the
             // query, e.g. 1234567890 * 0.0000001 = 123.456789, cast to 123.
-            ushort graphfrom = (ushort)(libidFrom * 0.0000001);
-            concids.Add((ushort)graphfrom);
+            ushort concidFrom = (ushort)(libidFrom * 0.0000001);
+            concids.Add(concidFrom);
 
             var query = new
             {
@@ -38,8 +38,8 @@ namespace UMKBUtils
                 values = true
             };
 
-            var b = new UMKBRequests.WebUtils().Post("https://cs.semantic-service.example/api/umkb/getsemantic", JsonConvert.SerializeObject(query), "application/json");
-            SemanticResult sr = JsonConvert.DeserializeObject<SemanticResult>(b.Answer); ;
+            var response = new UMKBRequests.WebUtils().Post("https://cs.semantic-service.example/api/umkb/getsemantic", JsonConvert.SerializeObject(query), "application/json");
+            SemanticResult sr = JsonConvert.DeserializeObject<SemanticResult>(response.Answer);
             if (sr == null || sr.graph == null)
                 return null;
 
@@ -101,12 +101,12 @@ namespace UMKBUtils
                 {
                     // sv is the far end of an edge touching the source, and sv2 is the far end of
                     // an edge touching the target. A common unit links the two edges.
-                    bool tofrom = sr.graph[i].ida == libidFrom ? true : false;
+                    bool tofrom = sr.graph[i].ida == libidFrom;
                     uint sv = tofrom ? sr.graph[i].idb : sr.graph[i].ida;
 
                     foreach (int j in lastset)
                     {
-                        bool tofrom2 = sr.graph[j].ida == libidTo ? true : false;
+                        bool tofrom2 = sr.graph[j].ida == libidTo;
                         uint sv2 = tofrom2 ? sr.graph[j].idb : sr.graph[j].ida;
                         if (sv == sv2)
                         {
