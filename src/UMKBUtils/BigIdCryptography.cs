@@ -33,7 +33,7 @@ namespace UMKBUtils{
         }
         public string Encrypt(string bigid){
             if(uint.TryParse(bigid, out uint bId)){
-                if(Encryptor == null) return bigid.ToString();
+                if(Encryptor == null) return bigid;
                 byte[] bytes = BitConverter.GetBytes(bId);
                 string Answer = null;
                 using (MemoryStream msEncrypt = new MemoryStream())
@@ -89,7 +89,7 @@ namespace UMKBUtils{
         }
         public string EncryptUInt64(string bigid){
             if(ulong.TryParse(bigid, out ulong bId)){
-                if(Encryptor == null) return bigid.ToString();
+                if(Encryptor == null) return bigid;
                 byte[] bytes = BitConverter.GetBytes(bId);
                 string Answer = null;
                 using (MemoryStream msEncrypt = new MemoryStream())

@@ -29,7 +29,7 @@ namespace UMKBUtils{
         public static Libids FromBigId(string BigId){
             if(uint.TryParse(BigId, out uint bigid)){
                 return new Libids{
-                    id = (uint)(bigid % DifBigID),
+                    id = bigid % DifBigID,
                     lib = (ushort)(bigid / DifBigID)
                 };
             }
@@ -37,7 +37,7 @@ namespace UMKBUtils{
         }
         public static Libids FromBigId(uint BigId){
             return new Libids{
-                    id = (uint)(BigId % DifBigID),
+                    id = BigId % DifBigID,
                     lib = (ushort)(BigId / DifBigID)
                 };
         }
@@ -46,7 +46,7 @@ namespace UMKBUtils{
             foreach(var str in BigIds){
                 if(uint.TryParse(str, out uint bigid)){
                     ids.Add(new Libids{
-                        id = (uint)(bigid % DifBigID),
+                        id = bigid % DifBigID,
                         lib = (ushort)(bigid / DifBigID)
                     });
                 }
@@ -58,7 +58,7 @@ namespace UMKBUtils{
             foreach(var str in BigIds){
                 if(uint.TryParse(str, out uint bigid)){
                     ids.Add(new Libids{
-                        id = (uint)(bigid % DifBigID),
+                        id = bigid % DifBigID,
                         lib = (ushort)(bigid / DifBigID)
                     });
                 }else{
